@@ -1,0 +1,9 @@
+namespace Agilent.CalTest.Common.CommonTypes
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal class TestEnums
+    {
+    }
+}
