@@ -50,5 +50,5 @@ namespace Agilent.CalTest.Common.CommonTypes
     public delegate double RegionSettingReadDelegate(string regionName, int regionIndex);
 
 
-    public enum DiagnosticFlagsEnum { Off, On, Low, Medium, High };
+    public enum DiagnosticFlagsEnum { Off, Verify, On, Low, Medium, High };
 }

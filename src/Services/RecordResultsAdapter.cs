@@ -2,6 +2,7 @@ using System;
 using Agilent.CalTest.ModuleCommon;
 using Agilent.TMDeveloper.ComponentModel.Services.Runtime;
 using Agilent.TMDeveloper.ComponentModel;
+using Agilent.Apa.MfgTools.MfgUtils;
 
 namespace Agilent.CalTest.Common.Services
 {
