@@ -231,8 +231,11 @@ namespace Agilent.CalTest.ModuleCommon
                 mOwner = owner;
             }
 
+            // Components asks for the ContainerFilterService, which only the container answers.
             protected override object GetService(Type service)
             {
+                if (service == typeof(ContainerFilterService))
+                    return base.GetService(service);
                 return mOwner.GetService(service) ?? base.GetService(service);
             }
         }
