@@ -118,7 +118,7 @@ namespace Agilent.CalTest.Common.Services
                             }
 
                             //pause.Check would always pass if the condition passed && the condition is not pausing
-                            if (!((debugFlag <= DiagnosticFlagsEnum.Verify && stopOnFail != false) && (pass)))
+                            if ((debugFlag <= DiagnosticFlagsEnum.Verify && stopOnFail != false) && (pass))
                             {
                                 return;
                             }
