@@ -86,10 +86,16 @@ public class Host
     public readonly StandInLoggingService Log = new StandInLoggingService();
     public readonly StandInStatusService Status = new StandInStatusService();
     public readonly StandInSequenceService Sequence = new StandInSequenceService();
-    public readonly TestCalModule Module = new TestCalModule();
+    public readonly TmrCalTestModule Module;
 
     public Host(params string[] flags)
+        : this(new TestCalModule(), flags)
     {
+    }
+
+    public Host(TmrCalTestModule module, params string[] flags)
+    {
+        Module = module;
         foreach (string flag in flags)
             Config.Flags[flag.Split('=')[0]] = flag.Split('=')[1];
         Sequence.Input = new StringReader("");
@@ -99,7 +105,7 @@ public class Host
         Module.AddHostService(typeof(ISequenceService), Sequence);
     }
 
-    public CalArrayStore Dut { get { return (CalArrayStore)Module.Drivers.Drivers["DUT"]; } }
+    public CalArrayStore Dut { get { return (CalArrayStore)((TestCalModule)Module).Drivers.Drivers["DUT"]; } }
 
     /// <summary>Performs the operation; op is its module as the host saw it when it started.</summary>
     public CalTestStatusEnum Perform<T>(int operationID, out T op) where T : TmrMeasurementModule

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Agilent.Apa.MfgTools.MfgUtils;
+using Agilent.CalTest.Common.BaseTypes;
 using Agilent.CalTest.Common.Services;
 using Agilent.CalTest.ModuleCommon;
 using Agilent.Gondor.Base;
@@ -239,7 +240,7 @@ public class ModuleTests
     [Fact]
     public void OperationsAreListedInOrderAndByType()
     {
-        TestCalModule module = new Host().Module;
+        TmrCalTestModule module = new Host().Module;
         List<int> ids = module.GetOperationsIDs();
         List<int> sorted = new List<int>(ids);
         sorted.Sort();
@@ -309,7 +310,7 @@ public class ModuleTests
     [Fact]
     public void StartSequencePutsTheFieldPathBackAtTheRoot()
     {
-        TestCalModule module = new Host().Module;
+        TmrCalTestModule module = new Host().Module;
         module.StartSequence();
         RunInfoService runInfo = (RunInfoService)module.GetService(typeof(IRunInfoService));
         runInfo.Push("Band");
