@@ -96,8 +96,9 @@ namespace Agilent.CalTest.ModuleCommon
     /// <summary>
     /// The base of a calibration-test module. The host hands it its services with AddHostService and
     /// calls it; the operations are the classes of the derived module's assembly that carry a
-    /// CalTestAlgorithmAttribute and that FilterOperations keeps. Components added to the module are sited in its container, where
-    /// GetService answers with the host's services first, then with an added component of the type.
+    /// CalTestAlgorithmAttribute and that FilterOperations keeps. Components added to the module are
+    /// sited in its container, where GetService answers with the host's services first, then with an
+    /// added component of the type.
     /// </summary>
     public abstract class CalTestModule : IDisposable
     {
@@ -109,8 +110,10 @@ namespace Agilent.CalTest.ModuleCommon
             mContainer = new ModuleContainer(this);
         }
 
+#pragma warning disable 0067 // raised by the derived module's Perform
         public virtual event OperationStateDelegate OperationStarted;
         public virtual event OperationStateDelegate OperationComplete;
+#pragma warning restore 0067
 
         public virtual Dictionary<string, Control> Panels
         {

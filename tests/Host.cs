@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.IO;
 using Agilent.CalTest.Common.BaseTypes;
 using Agilent.CalTest.Common.Services;
+using Agilent.CalTest.Example;
 using Agilent.CalTest.ModuleCommon;
-using Agilent.Etms.MeasurementDrivers.Interfaces;
 using Agilent.TMFramework.ComponentModel;
 
 /// <summary>The cal arrays of the device under test, with every write in order.</summary>
@@ -15,23 +15,15 @@ public class CalArrayStore
     public List<string> Writes = new List<string>();
 }
 
-/// <summary>A user's sub-module service: the drivers of the test station by name.</summary>
-public class TestDrivers : SubModuleService
+/// <summary>The example's drivers, with a DUT whose cal array writes are kept.</summary>
+public class TestDrivers : ExampleDrivers
 {
     public TestDrivers()
-        : base(null)
     {
         mDriverDictionary["DUT"] = new CalArrayStore();
-        mDriverDictionary["Source"] = new StandInSourceAdjustment();
     }
 
     public Dictionary<string, object> Drivers { get { return mDriverDictionary; } }
-
-    public override object GetSubmodule(object requestor, string moduleName, Type type, bool throwException)
-    {
-        object driver = GetSubmodule(requestor, moduleName, throwException);
-        return type.IsInstanceOfType(driver) ? driver : null;
-    }
 }
 
 public class TestCalModule : TmrCalTestModule
