@@ -194,7 +194,7 @@ namespace Agilent.TMDeveloper.ComponentModel
 
         public void AddValue(object requestor, string name, object value, string units)
         {
-            CurrentField.ChildFields.Add(new ResultField(name, "Value", value, units, Parametric.None));
+            AddValue(requestor, name, value, new UnitsAttribute(units));
         }
 
         public void Publish(object requestor)
