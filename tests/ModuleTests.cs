@@ -80,7 +80,7 @@ public class AdjustOp : TestOp
 
     public override PrimaryOutcome UserRun(object[] passParameters)
     {
-        GetCalArrayForReadWrite("Gain")[0] = 5;
+        GetCalArrayForReadWrite("Gain")[0] += 4;
         UpdateStatus(Passes);
         return Status;
     }
@@ -127,7 +127,7 @@ public class FlagsOp : TestOp
 
     public Band Band { get; set; }
     public double Level { get; set; }
-    public int Count { get; set; }
+    [Browsable(true)] public int Count { get; set; }
     public bool UsePowerMeter { get; set; }
 
     public override PrimaryOutcome UserRun(object[] passParameters)
@@ -207,6 +207,31 @@ public class ModuleTests
         AdjustOp op;
         host.Perform(5, out op);
         Assert.Equal(new[] { written }, host.Dut.Writes);
+    }
+
+    [Fact]
+    public void AnOperationThatCannotBeCreatedFails()
+    {
+        Assert.Equal(CalTestStatusEnum.FAIL, new Host().Module.Perform(99, new object[0]));
+    }
+
+    [Theory]
+    [InlineData(true, "Gain=9,2,3")]
+    [InlineData(false, "Gain=5,2,3")]
+    public void ASecondRunCommitsOrRestoresItsOwnArrays(bool passes, string written)
+    {
+        Host host = new Host();
+        host.Dut.Arrays["Gain"] = new List<double> { 1, 2, 3 };
+        host.Module.StartSequence();
+        AdjustOp op = (AdjustOp)host.Module.GetCalTestAlgorithm(5);
+        foreach (bool pass in new[] { true, passes })
+        {
+            op.Passes = pass;
+            op.Assemble();
+            op.Run(new object[0]);
+            op.Cleanup();
+        }
+        Assert.Equal(new[] { "Gain=5,2,3", written }, host.Dut.Writes);
     }
 
     [Theory]

@@ -299,7 +299,7 @@ namespace Agilent.CalTest.Common.BaseTypes
         public override CalTestStatusEnum Perform(int operationID, object[] vars)
         {
             LoggingService.WriteLog(String.Format("Performing Operation {0}\n", operationID));
-            CalTestStatusEnum retCode = CalTestStatusEnum.PASS;
+            CalTestStatusEnum retCode = CalTestStatusEnum.FAIL;
             // Set only after Assemble succeeds, so Cleanup is never called on a module that failed
             // to assemble.
             bool added = false;
@@ -383,7 +383,7 @@ namespace Agilent.CalTest.Common.BaseTypes
             catch (Exception e)
             {
                 // Failures before the inner try (service setup, module creation) leave retCode as
-                // PASS.
+                // FAIL.
                 String errm = String.Format("Operation {0} could not be run. Exeption Details:", operationID);
                 LogException(e, errm);
             }

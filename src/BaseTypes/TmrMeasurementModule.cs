@@ -294,7 +294,7 @@ namespace Agilent.CalTest.Common.BaseTypes
 
         /// <summary>
         /// Order matters: the chosen arrays are written first, then persisted and applied. The
-        /// abort flag is reset last so the module can be run again.
+        /// array caches and the abort flag are reset last so the module can be run again.
         /// </summary>
         protected override void UserCleanup()
         {
@@ -307,6 +307,9 @@ namespace Agilent.CalTest.Common.BaseTypes
 
             PersistCalArrays();
             ApplyCalArrays();
+            mOriginalCalArrays.Clear();
+            mModifiedCalArrays.Clear();
+            mAlreadyCommittedArrays.Clear();
             mHasAborted = false;
 
             base.UserCleanup();
