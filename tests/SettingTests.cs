@@ -31,8 +31,10 @@ public class SettingTests
         Assert.Equal(245, dac.InvSettingValue);
 
         mSource.Latches["INV"] = 200;
-        Assert.Equal(200, dac.ReadSetting());
+        Assert.Equal(55, dac.ReadSetting());
         Assert.Equal(55, dac.SettingValue);
+        dac.ApplySetting(dac.ReadSetting());
+        Assert.Equal(200, mSource.Latches["INV"]);
     }
 
     [Fact]
@@ -49,7 +51,7 @@ public class SettingTests
         dac.ApplySetting(-15);
         Assert.Equal(1, mSource.Latches["POL"]);
         Assert.Equal(10, mSource.Latches["MAG"]);
-        Assert.Equal(10, dac.SettingValue);
+        Assert.Equal(-10, dac.SettingValue);
 
         mSource.Latches["MAG"] = 4;
         Assert.Equal(-4, dac.ReadSetting());

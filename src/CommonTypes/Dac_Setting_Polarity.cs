@@ -63,8 +63,8 @@ namespace Agilent.CalTest.Common.CommonTypes
             // Read back the latch.
             mInstrument.ReadLatch(SettingName);
 
-            // Set the value.
-            SettingValue = settingVal;
+            // Set the value, with the sign the polarity latch was given.
+            SettingValue = polaritySetting == 1 ? -settingVal : settingVal;
         }
         /// <summary>
         /// Polarity exactly 1.0 negates the magnitude; any other value leaves it positive.

@@ -33,8 +33,8 @@ namespace Agilent.CalTest.Common.CommonTypes
         #region INewSetting Members
 
         /// <summary>
-        /// SettingValue is set to the inverted latch value, but the uninverted latch value is
-        /// returned, so the return value and SettingValue differ.
+        /// The latch holds the inverted value; its logical value is stored in SettingValue and
+        /// returned.
         /// </summary>
         public override double ReadSetting()
         {
@@ -45,7 +45,7 @@ namespace Agilent.CalTest.Common.CommonTypes
             tmp_dblValue = MiscUtils.applyResolution(tmp_dblValue, SettingResolution);
             SettingValue = Invert(tmp_dblValue);
 
-            return tmp_dblValue;
+            return SettingValue;
         }
 
         public override void ApplySetting(double setting)
