@@ -10,6 +10,7 @@ using Agilent.TMFramework.ComponentModel;
 using Agilent.TMDeveloper.ComponentModel.Common;
 using System.Reflection;
 using System.IO;
+using System.Globalization;
 
 namespace Agilent.CalTest.Common
 {
@@ -120,6 +121,7 @@ namespace Agilent.CalTest.Common
             this.RecallState.Size = new Size(66, 41);
             this.RecallState.TabIndex = 2;
             this.RecallState.Text = "RECALL";
+            this.RecallState.Enabled = false;
             this.RecallState.UseVisualStyleBackColor = false;
             this.RecallState.Click += new EventHandler(this.RecallState_Click);
             // 
@@ -132,6 +134,7 @@ namespace Agilent.CalTest.Common
             this.SaveState.Size = new Size(47, 38);
             this.SaveState.TabIndex = 1;
             this.SaveState.Text = "SAVE";
+            this.SaveState.Enabled = false;
             this.SaveState.UseVisualStyleBackColor = false;
             this.SaveState.Click += new EventHandler(this.SaveState_Click);
             // 
@@ -185,12 +188,14 @@ namespace Agilent.CalTest.Common
         /// </summary>
         public CalTestModule ParentModule
         {
-            // Write-only property. Assigning the module already held does nothing, and assigning
-            // null keeps the current list and subscription.
+            // Write-only property. Assigning the module already held does nothing; assigning
+            // another drops the old module's subscription, and null keeps the current list.
             set 
             {
                 if (mParent != value)
                 {
+                    if (mParent != null)
+                        mParent.OperationComplete -= new OperationStateDelegate(mParent_OperationComplete);
                     mParent = value;
                     if (mParent != null)
                     {
@@ -301,7 +306,7 @@ namespace Agilent.CalTest.Common
                     do
                     {
                         nextStateLine = sr.ReadLine();
-                        cells = nextStateLine.Split(',');
+                        cells = nextStateLine.Split(new char[] { ',' }, 2);
 
                         prop = this.propertyGrid1.SelectedObject.GetType().GetProperty(cells[0]);
                         // Read-only properties in the file are skipped silently.
@@ -318,10 +323,8 @@ namespace Agilent.CalTest.Common
                             }
                             else if (prop.PropertyType.IsValueType)
                             {
-                                // Every value type other than enum and bool is converted to
-                                // double; SetValue on a property of any other numeric type will
-                                // throw and end the recall.
-                                prop.SetValue(this.propertyGrid1.SelectedObject, Convert.ToDouble(cells[1]), null);
+                                // Every other value type is converted to the property's own type.
+                                prop.SetValue(this.propertyGrid1.SelectedObject, Convert.ChangeType(cells[1], prop.PropertyType, CultureInfo.InvariantCulture), null);
                             }
                             else if (prop.PropertyType == typeof(string))
                                 prop.SetValue(this.propertyGrid1.SelectedObject, cells[1], null);
@@ -368,7 +371,7 @@ namespace Agilent.CalTest.Common
                 if (prop.GetCustomAttributes(typeof(BrowsableAttribute), false).Length > 0 && prop.CanWrite)
                 {
                     if (prop.GetValue(tmp, null) != null)
-                        sw.WriteLine(prop.Name + "," + prop.GetValue(tmp, null).ToString()); //column format!!!!
+                        sw.WriteLine(prop.Name + "," + Convert.ToString(prop.GetValue(tmp, null), CultureInfo.InvariantCulture)); //column format!!!!
                 }
             }
             //2) flush filestream and close it
