@@ -167,8 +167,8 @@ namespace Agilent.CalTest.Common.CommonTypes
                 } while (((Math.Abs(measValue - previousReading) > mSettlingTolerance_dB) && (timeOut < 20)));
 
 
-                // Throws whenever the 20th reading was reached, whatever that reading's result.
-                if (timeOut >= 20)
+                // Throws when the last two readings still differ by more than the tolerance.
+                if (Math.Abs(measValue - previousReading) > mSettlingTolerance_dB)
                 {
                     throw new Exception("Power Meter Unsettled in PowerMeterMeas.MakeMeas()");
                 }           

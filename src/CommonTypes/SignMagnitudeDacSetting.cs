@@ -57,12 +57,11 @@ namespace Agilent.CalTest.Common.CommonTypes
             // throws.
             uint tmp_uiSign = Convert.ToUInt16(mInstrument.ReadLatch(mSignRegisterName.ToString()));
 
-            // The magnitude is clipped before the sign is applied, so a negative result relies on
-            // the sign register rather than on the limits.
+            // The sign is applied before the signed value is clipped, as ApplySetting clips it.
+            if (tmp_uiSign == 1) tmp_dblValue = -1.0 * tmp_dblValue;
+
             tmp_dblValue = MiscUtils.clip(tmp_dblValue, SettingLowerLimit, SettingUpperLimit);
             tmp_dblValue = MiscUtils.applyResolution(tmp_dblValue, SettingResolution);
-
-            if (tmp_uiSign == 1) tmp_dblValue = -1.0 * tmp_dblValue;
 
             SettingValue = tmp_dblValue;
             return tmp_dblValue;

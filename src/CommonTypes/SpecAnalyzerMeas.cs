@@ -85,7 +85,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 				}
 			}
 
-			if (i >= 15)
+			if (Math.Abs(meas - tempMeas) > tol)
 			{
 				string errm = string.Format("{0}\n","Error: Unsettled Spectrum Analyzer reading");
 				LoggingUtils.logErrorMessage(fname, errm);

@@ -65,10 +65,10 @@ namespace Agilent.CalTest.Common.Services
             }
             set
             {
-                // A value that already begins with the root is taken whole. A relative value goes
+                // A value that is the root or lies under it is taken whole. A relative value goes
                 // under the root. An absolute value outside the root keeps only its final entry,
                 // placed under the root.
-                if (value.StartsWith(this.RootFieldPath))
+                if ((value + LocatorManipulator.LocatorSeparator).StartsWith(this.RootFieldPath + LocatorManipulator.LocatorSeparator))
                 {
                     mCurrentFieldPath = value;
                 }
@@ -136,7 +136,7 @@ namespace Agilent.CalTest.Common.Services
         {
             // Same whole-path rule as the CurrentFieldPath setter. Here, though, other values go
             // under the current path rather than the root.
-            if (value.StartsWith(RootFieldPath))
+            if ((value + LocatorManipulator.LocatorSeparator).StartsWith(RootFieldPath + LocatorManipulator.LocatorSeparator))
             {
                 mCurrentFieldPath = value;
             }

@@ -76,12 +76,15 @@ namespace Agilent.CalTest.Common.Services
             base.Dispose(disposing);
 
             // Drivers are disposed when the service is, so the service owns every driver placed in
-            // the dictionary.
-            foreach (object o in mDriverDictionary.Values)
+            // the dictionary; the finalizer (disposing false) leaves them to their own.
+            if (disposing)
             {
-                if (o is IDisposable)
+                foreach (object o in mDriverDictionary.Values)
                 {
-                    ((IDisposable) o).Dispose();
+                    if (o is IDisposable)
+                    {
+                        ((IDisposable) o).Dispose();
+                    }
                 }
             }
         }
