@@ -58,7 +58,7 @@ namespace Agilent.CalTest.Common.CommonTypes
             // The period comes through the virtual MeasPeriodMsec, so an override changes what is
             // read. Period and delay are passed as doubles.
             measValue = mInstrument.ReadAbus(
-                MeasName, MeasNumAverages, (double)MeasPeriodMsec, (double)MeasDelay_ms);
+                MeasName, MeasNumAverages, MeasPeriodMsec, MeasDelay_ms);
             MeasValue = measValue;
             return measValue;
 		}

@@ -41,16 +41,16 @@ namespace Agilent.CalTest.Common.CommonTypes
         {
             double tmp_dblValue;
             
-            double tmp_dblBanana =
-                mInstrument.ReadAbus(MeasName, MeasNumAverages, MeasPeriodMsec, (double)MeasDelay_ms);
+            double tmp_dblAbusValue =
+                mInstrument.ReadAbus(MeasName, MeasNumAverages, MeasPeriodMsec, MeasDelay_ms);
             // The delay is applied both inside each read and once between the two reads, so each
             // node is read after the settle time.
             MiscUtils.sleep(MeasDelay_ms);
-            double tmp_dblLiager =
-                mInstrument.ReadAbus(mMeasAbusDiffName, MeasNumAverages, MeasPeriodMsec, (double)MeasDelay_ms);
+            double tmp_dblAbusDiffValue =
+                mInstrument.ReadAbus(mMeasAbusDiffName, MeasNumAverages, MeasPeriodMsec, MeasDelay_ms);
 
             // Example: 2.50 on the first node and 0.40 on the second gives 2.10.
-            tmp_dblValue = tmp_dblBanana-tmp_dblLiager;
+            tmp_dblValue = tmp_dblAbusValue-tmp_dblAbusDiffValue;
 
             MeasValue = tmp_dblValue;
 
