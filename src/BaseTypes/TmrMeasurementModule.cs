@@ -89,8 +89,7 @@ namespace Agilent.CalTest.Common.BaseTypes
 
                 if (calTestAttribArray.Length > 0)
                 {
-                    CalTestAlgorithmAttribute calTestAttrib = (CalTestAlgorithmAttribute)calTestAttribArray[0];
-                    mCalTestAttribute = calTestAttrib;
+                    mCalTestAttribute = (CalTestAlgorithmAttribute)calTestAttribArray[0];
                 }
         }
 

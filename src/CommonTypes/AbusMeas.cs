@@ -46,9 +46,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 		public override Boolean SetupMeas()
 		{
             // Always returns false; no setup is done.
-            Boolean bStat = false;
-
-			return bStat;
+			return false;
 		}
 
 		//*********************************************************************

@@ -32,10 +32,7 @@ namespace Agilent.CalTest.Common.CommonTypes
         /// </summary>
         public override bool SetupMeas()
         {
-            bool tmp_blnSuccess = false;
-
-
-            return tmp_blnSuccess;
+            return false;
         }
         public override double MakeMeas()
         {

@@ -25,9 +25,8 @@ namespace Agilent.CalTest.Common.CommonTypes
         private double Invert(double setting)
         {
             uint tmp_uiSetting = Convert.ToUInt32(setting);
-            tmp_uiSetting = Convert.ToUInt32(~tmp_uiSetting & Convert.ToUInt32(SettingUpperLimit));
-            Double tmp_dblSetting = Convert.ToDouble(tmp_uiSetting,CultureInfo.InvariantCulture);
-            return tmp_dblSetting;
+            tmp_uiSetting = ~tmp_uiSetting & Convert.ToUInt32(SettingUpperLimit);
+            return Convert.ToDouble(tmp_uiSetting,CultureInfo.InvariantCulture);
         }
 
         #region INewSetting Members

@@ -174,7 +174,7 @@ namespace Agilent.CalTest.Common.Services
                             // The return value is the button position counted from 1: 2 is Repeat
                             // Cond, 3 is Repeat Test, 4 is Abort; 1 (Cont) leaves the flags
                             // cleared.
-                            switch (mSequence.PopupDialogBox((String)condString, "Cont", "Repeat Cond", "Repeat Test", "Abort", ""))
+                            switch (mSequence.PopupDialogBox(condString, "Cont", "Repeat Cond", "Repeat Test", "Abort", ""))
                             {
                                 case 2:
                                     callerMeasModule.TestCondition.RepeatCondition = true;
