@@ -609,7 +609,7 @@ namespace Agilent.CalTest.Common.BaseTypes
         }
 
         /// <summary>
-        /// Busy-waits while polling for an abort. Ticks are 100 ns, so dividing by 10000 gives ms.
+        /// Busy-waits while polling for an abort. Ticks are 100 ns, so TicksPerMillisecond is 10000.
         /// For example, 2,500,000 ticks is 250 ms. A time_ms of zero or less returns right away
         /// with abort false.
         /// </summary>
@@ -623,7 +623,7 @@ namespace Agilent.CalTest.Common.BaseTypes
                 while (timeDelt < time_ms && !abort)        // for timing intervals of less than 250 ms, we can't
                 {                                           // solely rely on the abort which is in messageQueue
                     PauseService.Check(this);
-                    timeDelt = (System.DateTime.Now.Ticks - time1) / 10000;
+                    timeDelt = (System.DateTime.Now.Ticks - time1) / TimeSpan.TicksPerMillisecond;
                 }
             }
             catch

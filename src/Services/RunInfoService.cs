@@ -102,10 +102,10 @@ namespace Agilent.CalTest.Common.Services
             if (CurrentFieldPath == this.RootFieldPath)
                 return CurrentFieldPath;
 
-            string miniValue = LocatorManipulator.RemoveLast(CurrentFieldPath);
+            string parentPath = LocatorManipulator.RemoveLast(CurrentFieldPath);
             // Removing the only entry leaves an empty string, so fall back to LocatorRoot.
-            mCurrentFieldPath = miniValue == string.Empty ?
-                LocatorManipulator.LocatorRoot : miniValue;
+            mCurrentFieldPath = parentPath == string.Empty ?
+                LocatorManipulator.LocatorRoot : parentPath;
 
             return mCurrentFieldPath.TrimEnd(LocatorManipulator.LocatorSeparator);
         }
